@@ -1,0 +1,895 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Management;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using Common;
+
+namespace App.Security
+{
+	internal sealed partial class CryptoStore
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static CryptoStore()
+		{
+			CryptoStore.wK7ogFTOWT = "";
+			CryptoStore.cachedFlagAlpha = false;
+			CryptoStore.cachedTextBeta = "";
+			CryptoStore.pEgod2xhCF = false;
+			CryptoStore.cachedTextGamma = "";
+			CryptoStore.cachedFlagGamma = false;
+			CryptoStore.QJwonS9JRP = "";
+			CryptoStore.cachedFlagDelta = false;
+			CryptoStore.cachedTextEpsilon = "";
+			CryptoStore.cachedFlagEpsilon = false;
+			CryptoStore.boardSerialCache = "";
+			CryptoStore.boardSerialLoaded = false;
+			CryptoStore.biosSerialCache = "";
+			CryptoStore.biosSerialLoaded = false;
+			CryptoStore.Parok6tNPH = "";
+			CryptoStore.cachedFlagTheta = false;
+			CryptoStore.cachedTextIota = "";
+			CryptoStore.cachedFlagIota = false;
+			CryptoStore.u0YUolitRn = "";
+			CryptoStore.cachedFlagKappa = false;
+			CryptoStore.cachedTextLambda = "";
+			CryptoStore.cachedFlagLambda = false;
+			CryptoStore.cachedTextMu = "";
+			CryptoStore.cachedFlagMu = false;
+			CryptoStore.cachedTextNu = "";
+			CryptoStore.cachedFlagNu = false;
+			CryptoStore.cachedTextXi = "";
+			CryptoStore.cachedFlagXi = false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetMacAddress()
+		{
+			bool flag = CryptoStore.cachedFlagEpsilon;
+			string result;
+			if (flag)
+			{
+				result = CryptoStore.cachedTextEpsilon;
+			}
+			else
+			{
+				// The flag is set before the query, so the lookup runs at most once per process
+				// even if it throws; later calls return the cached text, which stays empty when
+				// nothing matched.
+				CryptoStore.cachedFlagEpsilon = true;
+				try
+				{
+					ArrayList arrayList = new ArrayList();
+					foreach (ManagementObject managementObject in new System.Management.ManagementObjectSearcher(StringTable.KX0HrYNeb(61034)).Get())
+					{
+						// Collects candidate key values from the first query, skipping instances
+						// whose second property is null or equals either of two excluded values.
+						bool flag2 = managementObject[StringTable.KX0HrYNeb(61096)] != null && managementObject[StringTable.KX0HrYNeb(60982)] != null && managementObject[StringTable.KX0HrYNeb(60982)].ToString() != StringTable.KX0HrYNeb(61012) && managementObject[StringTable.KX0HrYNeb(60982)].ToString() != StringTable.KX0HrYNeb(61022);
+						if (flag2)
+						{
+							arrayList.Add(managementObject[StringTable.KX0HrYNeb(61096)].ToString());
+						}
+					}
+					// This result set is fetched once and enumerated again for every candidate.
+					ManagementObjectCollection instances = new ManagementObjectSearcher(StringTable.KX0HrYNeb(61178)).Get();
+					foreach (object obj in arrayList)
+					{
+						string text = (string)obj;
+						foreach (ManagementObject managementObject2 in instances)
+						{
+							// The first instance whose key matches the candidate ends the inner
+							// loop, whether or not its value turns out to be usable.
+							bool flag3 = managementObject2[StringTable.KX0HrYNeb(61248)] != null && managementObject2[StringTable.KX0HrYNeb(61248)].ToString() == text && managementObject2[StringTable.KX0HrYNeb(61150)] != null;
+							if (flag3)
+							{
+								object obj2 = managementObject2[StringTable.KX0HrYNeb(61150)];
+								// A value that is empty or starts with the control character of
+								// code 31 is rejected, and the search moves on to the next
+								// candidate.
+								bool flag4 = obj2 != null && !(obj2.ToString() == string.Empty) && obj2.ToString()[0] != Convert.ToChar(31);
+								if (flag4)
+								{
+									CryptoStore.cachedTextEpsilon = obj2.ToString().Trim();
+									return CryptoStore.cachedTextEpsilon;
+								}
+								break;
+							}
+						}
+					}
+				}
+				catch
+				{
+					CryptoStore.cachedTextEpsilon = "";
+				}
+				result = "";
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetBoardSerial()
+		{
+			// Returns the first non-empty value of one property across all instances. The loaded
+			// flag is set after the try, so a failed query is not retried and the cache keeps its
+			// empty initial value.
+			bool flag = !CryptoStore.boardSerialLoaded;
+			if (flag)
+			{
+				try
+				{
+					string text = string.Empty;
+					ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(60756));
+					ManagementObjectCollection instances = managementClass.GetInstances();
+					foreach (object obj in instances)
+					{
+						bool flag2 = text == string.Empty;
+						if (flag2)
+						{
+							// A per-instance try: a null property value throws on ToString, and
+							// that instance is skipped so the next one is tried.
+							try
+							{
+								ManagementObject managementObject = (ManagementObject)obj;
+								text = managementObject.Properties[StringTable.KX0HrYNeb(60812)].Value.ToString();
+								bool flag3 = text.Length == 0;
+								if (flag3)
+								{
+									text = string.Empty;
+								}
+								else
+								{
+									break;
+								}
+							}
+							catch
+							{
+							}
+						}
+						else
+						{
+							break;
+						}
+					}
+					CryptoStore.boardSerialCache = text;
+				}
+				catch
+				{
+				}
+				CryptoStore.boardSerialLoaded = true;
+			}
+			bool flag4 = CryptoStore.boardSerialCache == string.Empty;
+			if (flag4)
+			{
+				CryptoStore.boardSerialCache = "";
+			}
+			return CryptoStore.boardSerialCache;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetBiosSerial()
+		{
+			// Uses the same first-non-empty scan as GetBoardSerial; the result is cached once, and
+			// it is empty when the query fails.
+			bool flag = !CryptoStore.biosSerialLoaded;
+			if (flag)
+			{
+				string text = string.Empty;
+				try
+				{
+					bool flag2 = text == string.Empty;
+					if (flag2)
+					{
+						ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(61292));
+						ManagementObjectCollection instances = managementClass.GetInstances();
+						foreach (object obj in instances)
+						{
+							bool flag3 = text == string.Empty;
+							if (flag3)
+							{
+								try
+								{
+									ManagementObject managementObject = (ManagementObject)obj;
+									string text2 = managementObject.Properties[StringTable.KX0HrYNeb(61150)].Value.ToString();
+									text = text2;
+									bool flag4 = text.Length == 0;
+									if (flag4)
+									{
+										text = string.Empty;
+									}
+									else
+									{
+										break;
+									}
+								}
+								catch
+								{
+								}
+							}
+							else
+							{
+								break;
+							}
+						}
+					}
+				}
+				catch
+				{
+				}
+				CryptoStore.biosSerialCache = text;
+				CryptoStore.biosSerialLoaded = true;
+			}
+			bool flag5 = CryptoStore.biosSerialCache == string.Empty;
+			if (flag5)
+			{
+				CryptoStore.biosSerialCache = "";
+			}
+			return CryptoStore.biosSerialCache;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetProcessorId()
+		{
+			// Takes the value only from instances where the flag property is a true boolean and
+			// the value property is non-null. A non-boolean flag throws InvalidCastException and
+			// that instance is skipped. Once text is set, the loop breaks at the top of the next
+			// iteration, so the first qualifying instance wins.
+			bool flag = !CryptoStore.cachedFlagTheta;
+			if (flag)
+			{
+				try
+				{
+					string text = string.Empty;
+					ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(61334));
+					ManagementObjectCollection instances = managementClass.GetInstances();
+					foreach (object obj in instances)
+					{
+						bool flag2 = !(text == string.Empty);
+						if (flag2)
+						{
+							break;
+						}
+						try
+						{
+							ManagementObject managementObject = (ManagementObject)obj;
+							bool flag3 = managementObject[StringTable.KX0HrYNeb(61404)] != null && (bool)managementObject[StringTable.KX0HrYNeb(61404)] && managementObject[StringTable.KX0HrYNeb(61426)] != null;
+							if (flag3)
+							{
+								text = managementObject[StringTable.KX0HrYNeb(61426)].ToString();
+								// Removes every occurrence of one substring before the value is
+								// cached.
+								text = text.Replace(StringTable.KX0HrYNeb(10682), "");
+							}
+						}
+						catch
+						{
+						}
+					}
+					CryptoStore.Parok6tNPH = text;
+				}
+				catch
+				{
+				}
+				CryptoStore.cachedFlagTheta = true;
+			}
+			bool flag4 = CryptoStore.Parok6tNPH == string.Empty;
+			if (flag4)
+			{
+				CryptoStore.Parok6tNPH = "";
+			}
+			return CryptoStore.Parok6tNPH;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetSystemUuid()
+		{
+			bool flag = !CryptoStore.cachedFlagIota;
+			if (flag)
+			{
+				try
+				{
+					// The provider's value is used when it is non-empty; only a zero-length result
+					// falls back to the WMI scan. If the call throws, the outer catch leaves the
+					// cache at its previous value, and the flag is still set below.
+					string text = CryptoStore.PrimaryIdProvider.jR6enumDI9();
+					bool flag2 = text.Length == 0;
+					if (flag2)
+					{
+						text = string.Empty;
+						ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(61334));
+						ManagementObjectCollection instances = managementClass.GetInstances();
+						foreach (object obj in instances)
+						{
+							bool flag3 = !(text == string.Empty);
+							if (flag3)
+							{
+								break;
+							}
+							try
+							{
+								ManagementObject managementObject = (ManagementObject)obj;
+								// Unlike GetProcessorId, this fallback also requires a non-empty
+								// value and upper-cases it before the substring is removed, so the
+								// two methods can return different text for the same instance.
+								bool flag4 = managementObject[StringTable.KX0HrYNeb(61404)] != null && (bool)managementObject[StringTable.KX0HrYNeb(61404)] && managementObject[StringTable.KX0HrYNeb(61426)] != null && managementObject[StringTable.KX0HrYNeb(61426)].ToString().Length > 0;
+								if (flag4)
+								{
+									text = managementObject[StringTable.KX0HrYNeb(61426)].ToString().ToUpper();
+									text = text.Replace(StringTable.KX0HrYNeb(10682), "");
+								}
+							}
+							catch
+							{
+							}
+						}
+					}
+					CryptoStore.cachedTextIota = text;
+				}
+				catch
+				{
+				}
+				CryptoStore.cachedFlagIota = true;
+			}
+			bool flag5 = CryptoStore.cachedTextIota == string.Empty;
+			if (flag5)
+			{
+				CryptoStore.cachedTextIota = "";
+			}
+			return CryptoStore.cachedTextIota;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetCombinedId()
+		{
+			bool flag = !CryptoStore.cachedFlagKappa;
+			if (flag)
+			{
+				try
+				{
+					// The parts are joined even when empty, so a missing CPU value yields the
+					// separator followed by the board value. Each part is cached by its own
+					// getter, so this reuses earlier queries.
+					CryptoStore.u0YUolitRn = CryptoStore.GetCpuId() + StringTable.KX0HrYNeb(94) + CryptoStore.GetMotherboardId();
+				}
+				catch
+				{
+				}
+				CryptoStore.cachedFlagKappa = true;
+			}
+			bool flag2 = CryptoStore.u0YUolitRn == string.Empty;
+			if (flag2)
+			{
+				CryptoStore.u0YUolitRn = "";
+			}
+			return CryptoStore.u0YUolitRn;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetFullCombinedId()
+		{
+			bool flag = !CryptoStore.cachedFlagLambda;
+			if (flag)
+			{
+				try
+				{
+					// The three parts come in fixed order (CPU, board, disk) with the same
+					// separator between them; changing the order changes the resulting text.
+					CryptoStore.cachedTextLambda = string.Concat(new string[]
+					{
+						CryptoStore.GetCpuId(), StringTable.KX0HrYNeb(94), CryptoStore.GetMotherboardId(), StringTable.KX0HrYNeb(94), CryptoStore.GetDiskId()
+					});
+				}
+				catch
+				{
+				}
+				CryptoStore.cachedFlagLambda = true;
+			}
+			bool flag2 = CryptoStore.cachedTextLambda == string.Empty;
+			if (flag2)
+			{
+				CryptoStore.cachedTextLambda = "";
+			}
+			return CryptoStore.cachedTextLambda;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetCpuId()
+		{
+			bool flag = !CryptoStore.cachedFlagMu;
+			if (flag)
+			{
+				// QueryCpuId never throws and returns empty text on failure, so an empty result is
+				// cached too and the query is not repeated.
+				CryptoStore.cachedTextMu = CryptoStore.QueryCpuId();
+				CryptoStore.cachedFlagMu = true;
+			}
+			return CryptoStore.cachedTextMu;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string QueryCpuId()
+		{
+			string result;
+			try
+			{
+				string text = string.Empty;
+				// QueryCpuId, QueryMotherboardId and QueryDiskId read three different properties
+				// of the same class. Each returns the first non-null, non-empty value over all
+				// instances.
+				ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(60708));
+				ManagementObjectCollection instances = managementClass.GetInstances();
+				foreach (object obj in instances)
+				{
+					try
+					{
+						ManagementObject managementObject = (ManagementObject)obj;
+						// Properties[name] throws for an unknown property name; the per-instance
+						// catch turns that into a skip.
+						bool flag = managementObject.Properties[StringTable.KX0HrYNeb(61450)] != null && managementObject.Properties[StringTable.KX0HrYNeb(61450)].Value != null && text == string.Empty;
+						if (flag)
+						{
+							text = managementObject.Properties[StringTable.KX0HrYNeb(61450)].Value.ToString();
+							bool flag2 = text.Length == 0;
+							if (flag2)
+							{
+								text = string.Empty;
+							}
+							else
+							{
+								break;
+							}
+						}
+					}
+					catch
+					{
+					}
+				}
+				bool flag3 = text == string.Empty;
+				if (flag3)
+				{
+					text = "";
+				}
+				result = text;
+			}
+			catch
+			{
+				result = "";
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetMotherboardId()
+		{
+			bool flag = !CryptoStore.cachedFlagNu;
+			if (flag)
+			{
+				CryptoStore.cachedTextNu = CryptoStore.QueryMotherboardId();
+				CryptoStore.cachedFlagNu = true;
+			}
+			return CryptoStore.cachedTextNu;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string QueryMotherboardId()
+		{
+			string result;
+			try
+			{
+				string text = string.Empty;
+				ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(60708));
+				ManagementObjectCollection instances = managementClass.GetInstances();
+				foreach (object obj in instances)
+				{
+					try
+					{
+						ManagementObject managementObject = (ManagementObject)obj;
+						bool flag = text == string.Empty && managementObject.Properties[StringTable.KX0HrYNeb(60624)] != null && managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
+						if (flag)
+						{
+							text = managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString();
+							bool flag2 = text.Length == 0;
+							if (flag2)
+							{
+								text = string.Empty;
+							}
+							else
+							{
+								break;
+							}
+						}
+					}
+					catch
+					{
+					}
+				}
+				bool flag3 = text == string.Empty;
+				if (flag3)
+				{
+					text = "";
+				}
+				result = text;
+			}
+			catch
+			{
+				result = "";
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetDiskId()
+		{
+			bool flag = !CryptoStore.cachedFlagXi;
+			if (flag)
+			{
+				CryptoStore.cachedTextXi = CryptoStore.QueryDiskId();
+				CryptoStore.cachedFlagXi = true;
+			}
+			return CryptoStore.cachedTextXi;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string QueryDiskId()
+		{
+			string result;
+			try
+			{
+				string text = string.Empty;
+				ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(60708));
+				ManagementObjectCollection instances = managementClass.GetInstances();
+				foreach (object obj in instances)
+				{
+					try
+					{
+						ManagementObject managementObject = (ManagementObject)obj;
+						bool flag = text == string.Empty && managementObject.Properties[StringTable.KX0HrYNeb(61150)] != null && managementObject.Properties[StringTable.KX0HrYNeb(61150)].Value != null;
+						if (flag)
+						{
+							text = managementObject.Properties[StringTable.KX0HrYNeb(61150)].Value.ToString();
+							bool flag2 = text.Length == 0;
+							if (flag2)
+							{
+								text = string.Empty;
+							}
+							else
+							{
+								break;
+							}
+						}
+					}
+					catch
+					{
+					}
+				}
+				bool flag3 = text == string.Empty;
+				if (flag3)
+				{
+					text = "";
+				}
+				result = text;
+			}
+			catch
+			{
+				result = "";
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static HardwareEntryList CollectHardwareInfo()
+		{
+			// Builds up to three entries, one per WMI class, each in its own try so that a failure
+			// in one class leaves the others in the list. Missing values are stored as empty text,
+			// so an entry always has the same keys.
+			HardwareEntryList hardwareEntryList = new HardwareEntryList();
+			ManagementObjectCollection managementObjectCollection = null;
+			ManagementClass managementClass = null;
+			try
+			{
+				managementClass = new ManagementClass(StringTable.KX0HrYNeb(60588));
+				managementObjectCollection = managementClass.GetInstances();
+				foreach (object obj in managementObjectCollection)
+				{
+					ManagementObject managementObject = (ManagementObject)obj;
+					HardwareEntry hardwareEntry = new HardwareEntry(StringTable.KX0HrYNeb(60612));
+					bool flag = managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
+					if (flag)
+					{
+						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60624), managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
+					}
+					else
+					{
+						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60624), "", "");
+					}
+					bool flag2 = managementObject.Properties[StringTable.KX0HrYNeb(60652)].Value != null;
+					if (flag2)
+					{
+						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60652), managementObject.Properties[StringTable.KX0HrYNeb(60652)].Value.ToString(), "");
+					}
+					else
+					{
+						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60652), "", "");
+					}
+					bool flag3 = managementObject.Properties[StringTable.KX0HrYNeb(60670)].Value != null;
+					if (flag3)
+					{
+						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60670), managementObject.Properties[StringTable.KX0HrYNeb(60670)].Value.ToString(), "");
+					}
+					else
+					{
+						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60670), "", "");
+					}
+					// The entry is added only after all its property reads succeed; a read that
+					// throws, such as an unknown property name, is caught by the surrounding try
+					// and drops this class's entry, while the other two blocks still run.
+					hardwareEntryList.r3mIoE6JKV().L7jaDyt8YL(hardwareEntry);
+					// Only the first instance of each class is recorded.
+					break;
+				}
+			}
+			catch
+			{
+			}
+			try
+			{
+				managementClass = new ManagementClass(StringTable.KX0HrYNeb(60708));
+				managementObjectCollection = managementClass.GetInstances();
+				foreach (object obj2 in managementObjectCollection)
+				{
+					ManagementObject managementObject2 = (ManagementObject)obj2;
+					HardwareEntry hardwareEntry2 = new HardwareEntry(StringTable.KX0HrYNeb(60742));
+					bool flag4 = managementObject2.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
+					if (flag4)
+					{
+						hardwareEntry2.qGoayFWnju(StringTable.KX0HrYNeb(60624), managementObject2.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
+					}
+					else
+					{
+						hardwareEntry2.qGoayFWnju(StringTable.KX0HrYNeb(60624), "", "");
+					}
+					hardwareEntryList.r3mIoE6JKV().L7jaDyt8YL(hardwareEntry2);
+					break;
+				}
+			}
+			catch
+			{
+			}
+			try
+			{
+				managementClass = new ManagementClass(StringTable.KX0HrYNeb(60756));
+				managementObjectCollection = managementClass.GetInstances();
+				foreach (object obj3 in managementObjectCollection)
+				{
+					ManagementObject managementObject3 = (ManagementObject)obj3;
+					HardwareEntry hardwareEntry3 = new HardwareEntry(StringTable.KX0HrYNeb(60790));
+					bool flag5 = managementObject3.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
+					if (flag5)
+					{
+						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(60624), managementObject3.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
+					}
+					else
+					{
+						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(60624), "", "");
+					}
+					bool flag6 = managementObject3.Properties[StringTable.KX0HrYNeb(39256)].Value != null;
+					if (flag6)
+					{
+						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(39256), managementObject3.Properties[StringTable.KX0HrYNeb(39256)].Value.ToString(), "");
+					}
+					else
+					{
+						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(39256), "", "");
+					}
+					bool flag7 = managementObject3.Properties[StringTable.KX0HrYNeb(60812)].Value != null;
+					if (flag7)
+					{
+						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(60812), managementObject3.Properties[StringTable.KX0HrYNeb(60812)].Value.ToString(), "");
+					}
+					else
+					{
+						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(60812), "", "");
+					}
+					hardwareEntryList.r3mIoE6JKV().L7jaDyt8YL(hardwareEntry3);
+					break;
+				}
+			}
+			catch
+			{
+			}
+			return hardwareEntryList;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public string ToDigitString()
+		{
+			byte[] bytesFromEncrString = this.CollectHardwareInfo2();
+			string text = "";
+			for (int i = 0; i < bytesFromEncrString.Length; i++)
+			{
+				// Each byte is formatted the same way as in BytesToDigits. The decoders read back
+				// three characters per byte, so this format must keep every byte at exactly three
+				// characters.
+				text += bytesFromEncrString[i].ToString(StringTable.KX0HrYNeb(61468));
+			}
+			return text;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string EncodeDate(DateTime date)
+		{
+			byte[] array = new byte[4];
+			// The year text is split into its first two and next two characters, and each half is
+			// parsed as a byte; a year rendered as 2024 gives bytes 20 and 24. Text shorter than
+			// four characters makes Substring throw.
+			array[0] = Convert.ToByte(date.Year.ToString(StringTable.KX0HrYNeb(61476)).Substring(0, 2));
+			array[1] = Convert.ToByte(date.Year.ToString(StringTable.KX0HrYNeb(61476)).Substring(2, 2));
+			// Month 1 to 12 and day 1 to 31 always fit in a byte, so the plain buffer is always
+			// four bytes.
+			array[2] = Convert.ToByte(date.Month);
+			array[3] = Convert.ToByte(date.Day);
+			return CryptoStore.EncodeBytes(array);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static DateTime DecodeDate(string encryptDateTime)
+		{
+			// The input is read in three-character chunks, and trailing characters beyond a
+			// multiple of three are ignored. A chunk that is not a number from 0 to 255 makes
+			// Convert.ToByte throw.
+			byte[] array = new byte[encryptDateTime.Length / 3];
+			int i;
+			for (i = 0; i < encryptDateTime.Length / 3; i++)
+			{
+				array[i] = Convert.ToByte(encryptDateTime.Substring(i * 3, 3));
+			}
+			MemoryStream memoryStream = new MemoryStream();
+			memoryStream.Write(array, 0, array.Length);
+			memoryStream.Position = 0L;
+			byte[] array2 = new CryptoStore().DecryptStream(memoryStream, true);
+			// The year is rebuilt by concatenating the formatted text of the first two bytes,
+			// mirroring the split in EncodeDate. An out-of-range month or day makes the DateTime
+			// constructor throw ArgumentOutOfRangeException.
+			return new DateTime(Convert.ToInt32(array2[0].ToString(StringTable.KX0HrYNeb(61484)) + array2[1].ToString(StringTable.KX0HrYNeb(61484))), (int)array2[2], (int)array2[3]);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string BytesToDigits(byte[] bytesBuff)
+		{
+			string text = "";
+			for (int i = 0; i < bytesBuff.Length; i++)
+			{
+				text += bytesBuff[i].ToString(StringTable.KX0HrYNeb(61468));
+			}
+			return text;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string EncodeBytes(byte[] bytesBuff)
+		{
+			MemoryStream memoryStream = new MemoryStream();
+			memoryStream.Write(bytesBuff, 0, bytesBuff.Length);
+			// Write leaves Position at the end of the data; resetting it to zero lets the cipher
+			// read what was just written.
+			memoryStream.Position = 0L;
+			byte[] array = new CryptoStore().EncryptStream(memoryStream, true);
+			return CryptoStore.BytesToDigits(array);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string EncryptString(string encyrptString, byte[] passBuff)
+		{
+			byte[] array = new byte[encyrptString.Length];
+			for (int i = 0; i < encyrptString.Length; i++)
+			{
+				// Convert.ToByte(char) throws OverflowException for characters above code 255, so
+				// input is limited to that range.
+				array[i] = Convert.ToByte(encyrptString[i]);
+			}
+			MemoryStream memoryStream = new MemoryStream();
+			memoryStream.Write(array, 0, array.Length);
+			memoryStream.Position = 0L;
+			byte[] array2 = new CryptoStore().EncryptStreamWithKey(memoryStream, passBuff, true);
+			// Unlike EncryptToBase64, this passes the Base64 text through HashStringToBase64
+			// before returning it.
+			return CryptoStore.HashStringToBase64(Convert.ToBase64String(array2));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string EncryptToBase64(string encyrptString, byte[] passBuff)
+		{
+			byte[] array = new byte[encyrptString.Length];
+			for (int i = 0; i < encyrptString.Length; i++)
+			{
+				array[i] = Convert.ToByte(encyrptString[i]);
+			}
+			MemoryStream memoryStream = new MemoryStream();
+			memoryStream.Write(array, 0, array.Length);
+			memoryStream.Position = 0L;
+			byte[] array2 = new CryptoStore().EncryptStreamWithKey(memoryStream, passBuff, true);
+			return Convert.ToBase64String(array2);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string DecryptFromBase64(string encyrptString, byte[] passBuff)
+		{
+			// Convert.FromBase64String throws FormatException on text that is not valid Base64.
+			byte[] array = Convert.FromBase64String(encyrptString);
+			MemoryStream memoryStream = new MemoryStream();
+			memoryStream.Write(array, 0, array.Length);
+			memoryStream.Position = 0L;
+			byte[] array2 = new CryptoStore().DecryptStreamWithKeyAndMode(memoryStream, passBuff, true);
+			string text = "";
+			for (int i = 0; i < array2.Length; i++)
+			{
+				// Each byte becomes the character with the same code, the inverse of the
+				// char-to-byte step, so text round-trips only for characters up to code 255.
+				text += (char)array2[i];
+			}
+			return text;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string EncodeStringToDigits(string encryptString)
+		{
+			byte[] array = new byte[encryptString.Length];
+			for (int i = 0; i < encryptString.Length; i++)
+			{
+				array[i] = Convert.ToByte(encryptString[i]);
+			}
+			return CryptoStore.EncodeBytes(array);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string DecodeDigitsToString(string encryptString)
+		{
+			// This is the inverse of EncodeStringToDigits: three characters per byte are
+			// decrypted, then turned into one char per byte.
+			byte[] array = new byte[encryptString.Length / 3];
+			int i;
+			for (i = 0; i < encryptString.Length / 3; i++)
+			{
+				array[i] = Convert.ToByte(encryptString.Substring(i * 3, 3));
+			}
+			MemoryStream memoryStream = new MemoryStream();
+			memoryStream.Write(array, 0, array.Length);
+			memoryStream.Position = 0L;
+			array = new CryptoStore().DecryptStream(memoryStream, true);
+			string text = "";
+			for (int j = 0; j < array.Length; j++)
+			{
+				text += Convert.ToChar(array[j]);
+			}
+			return text;
+		}
+
+		internal partial class ColorFormatter
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static string GetLiteral()
+			{
+				return StringTable.KX0HrYNeb(61492);
+			}
+
+			internal static string resourceText;
+
+			internal static bool resourceTextLoaded;
+
+			internal static bool resourceFlag1;
+
+			internal static bool resourceFlag2;
+
+			internal static bool resourceFlag3;
+
+			private static string cachedKey;
+
+			private static string cachedSalt;
+
+			private static ArrayList pendingKeys;
+
+			private static ArrayList pendingValues;
+
+			private static bool resourcesLoaded;
+		}
+	}
+}
