@@ -267,8 +267,8 @@ namespace App.Security
 						(Path.GetDirectoryName(basePath)+StringTable.KX0HrYNeb(292)).ToUpper())>=0)
 					{
                         // Example: base "C:\a\b\s.cfg" and full "C:\a\b\x\y.txt" give Substring(6)
-                        // = "\x\y.txt", and trimming '\' gives "x\y.txt".
-                        return fullPath.Substring(Path.GetDirectoryName(basePath).Length).Trim(new char[]{'\\'});
+                        // = "\x\y.txt", and trimming the directory separator gives "x\y.txt".
+                        return fullPath.Substring(Path.GetDirectoryName(basePath).Length).Trim(new char[]{Path.DirectorySeparatorChar});
 					}
 					return fullPath;
 				}
@@ -291,7 +291,7 @@ namespace App.Security
 					// that is returned still contains them.
 					if(
 						Path.IsPathRooted(path.Replace(StringTable.KX0HrYNeb(37944),"").Replace(StringTable.KX0HrYNeb(37962),""))==false)
-						return Path.GetDirectoryName(basePath)+@"\"+path;
+						return Path.GetDirectoryName(basePath)+Path.DirectorySeparatorChar+path;
 					return path;
 				}
 				catch
