@@ -315,6 +315,8 @@ namespace App.Security
 				this.RootPath=this.RootPath.Trim();
 				string
 					savedRootPath=this.RootPath;
+				try
+				{
 				// 相對路徑...
 				if (ClientVersion.Length > 0) this.ClientVersion = GetRelativePath(fileName, this.ClientVersion);
 				if (HostName.Length>0) this.HostName = GetRelativePath(fileName, this.HostName);
@@ -338,6 +340,9 @@ namespace App.Security
 						data.Length);
 					file.Close();
 				}
+				}
+				finally
+				{
 				// 恢復絕對路徑
 				this.ClientVersion=savedClientVersion;
 				this.HostName = savedHostName;
@@ -345,6 +350,7 @@ namespace App.Security
 				this.RootPath=savedRootPath;
 				this.OutputPath=savedOutputPath;
 				this.ConfigPath=savedConfigPath;
+				}
             }
 		}
 

@@ -146,6 +146,8 @@ namespace App.Security.Tests
 			Assert.Contains("DataPath=" + Path.Combine("Data", "store.db") + "\n", text);
 			Assert.Contains("OutputPath=/elsewhere/out.txt\n", text);
 			Assert.Equal(data, settings.DataPath);
+			Assert.Throws<DirectoryNotFoundException>(() => settings.SaveWithRelativePaths(Path.Combine(folder, "Data", "x.cfg"), true));
+			Assert.Equal(data, settings.DataPath);
 			Assert.Equal(Path.Combine("Data", "store.db"), settings.GetRelativePath(file.ToUpper(), data));
 			Assert.Equal(data, settings.ResolvePath(file, Path.Combine("Data", "store.db")));
 			Assert.Equal("<Data>", settings.ResolvePath(file, "<Data>"));
