@@ -21,7 +21,7 @@ namespace Example
 			Console.WriteLine("1 fingerprint: " + fingerprint + "\n  decoded: " + CryptoStore.DecodeDigitsToString(fingerprint));
 
 			Console.WriteLine("2 hardware entries:");
-			CryptoStore.CollectHardwareInfo().qh6Mkcjgum(new StreamWriter(Console.OpenStandardOutput()));
+			CryptoStore.CollectHardwareInfo().Write(new StreamWriter(Console.OpenStandardOutput()));
 
 			string dateCode = CryptoStore.EncodeDate(date);
 			Console.WriteLine("3 date code: " + dateCode + " -> " + CryptoStore.DecodeDate(dateCode).ToString("yyyy-MM-dd"));

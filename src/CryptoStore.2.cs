@@ -23,49 +23,49 @@ namespace App.Security
 				int
 					index;
 
-				for (index = 0; index < EncodedKey.A7vMFnjwj1().Length; index++)
-					keyHex += EncodedKey.A7vMFnjwj1()[ index ].ToString( StringTable.KX0HrYNeb(61468) );
+				for (index = 0; index < EncodedKey.GetKey().Length; index++)
+					keyHex += EncodedKey.GetKey()[ index ].ToString( StringTable.KX0HrYNeb(61468) );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(68618), keyHex, "" );
+				entry.AddValue( StringTable.KX0HrYNeb(68618), keyHex, "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(69780), IsCompact.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(69780), IsCompact.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(69822), 
+				entry.AddValue( StringTable.KX0HrYNeb(69822), 
 					CreatedDate.Year.ToString( StringTable.KX0HrYNeb(61476) ) +
 					CreatedDate.Month.ToString( StringTable.KX0HrYNeb(61484) ) + 
 					CreatedDate.Day.ToString( StringTable.KX0HrYNeb(61484) ), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70834), IsDirty.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70834), IsDirty.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(69624), IsEnabled.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(69624), IsEnabled.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(69662), IsLocked2.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(69662), IsLocked2.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(69700), IsHidden.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(69700), IsHidden.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(69742), IsReadOnly2.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(69742), IsReadOnly2.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70884), fAPOxWwhod.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70884), fAPOxWwhod.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70938), LogLevel.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70938), LogLevel.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70988), Priority.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70988), Priority.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70620), HasChecksum.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70620), HasChecksum.ToString(), "" );
 
 				// Payload is replaced with new Encryptor output every time the document is built,
 				// and the entry stores its Base64 form.
-				Payload=new Encryptor().A7vMFnjwj1();
+				Payload=new Encryptor().GetKey();
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(71818), Convert.ToBase64String(Payload), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(71818), Convert.ToBase64String(Payload), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70682), IsCompressed.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70682), IsCompressed.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70754), IsEncrypted.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70754), IsEncrypted.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70310), MajorVersion.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70310), MajorVersion.ToString(), "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(70358), MinorVersion.ToString(), "" );
+				entry.AddValue( StringTable.KX0HrYNeb(70358), MinorVersion.ToString(), "" );
 
 				MemoryStream documentStream = new
 					MemoryStream();
@@ -73,7 +73,7 @@ namespace App.Security
 					documentWriter = 
 					new
 					StreamWriter( documentStream );
-				Document.qh6Mkcjgum( documentWriter );
+				Document.Write( documentWriter );
 				byte [] 
 					documentBytes =
 					documentStream.ToArray();
@@ -86,9 +86,9 @@ namespace App.Security
 				documentWriter.Close();
 				documentStream.Close();
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(71866), documentHex, "" );
+				entry.AddValue( StringTable.KX0HrYNeb(71866), documentHex, "" );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(71738), Comment, "" );
+				entry.AddValue( StringTable.KX0HrYNeb(71738), Comment, "" );
 
 
 				string
@@ -105,8 +105,8 @@ namespace App.Security
 				// delimiters have been added.
 				extraText=extraText.Replace( StringTable.KX0HrYNeb(68814),StringTable.KX0HrYNeb(7440) );
 
-				entry.qGoayFWnju( StringTable.KX0HrYNeb(68820), extraText, "" );
-				list.r3mIoE6JKV().L7jaDyt8YL( entry );
+				entry.AddValue( StringTable.KX0HrYNeb(68820), extraText, "" );
+				list.GetEntries().AddEntry( entry );
 				
 				return list;
 			}
@@ -124,7 +124,7 @@ namespace App.Security
 				StreamWriter 
 					writer =new
 					StreamWriter( stream );
-				list.qh6Mkcjgum( writer );
+				list.Write( writer );
 				CryptoStore
 					store =	new 
 					CryptoStore();
@@ -141,7 +141,7 @@ namespace App.Security
 				StreamWriter 
 					writer =new
 					StreamWriter( stream );
-				list.qh6Mkcjgum( writer );
+				list.Write( writer );
 				CryptoStore
 					store =	new 
 					CryptoStore();
@@ -158,7 +158,7 @@ namespace App.Security
 				StreamWriter 
 					writer =new
 					StreamWriter( stream );
-				list.qh6Mkcjgum( writer );
+				list.Write( writer );
 				CryptoStore
 					store =	new 
 					CryptoStore();
@@ -180,7 +180,7 @@ namespace App.Security
 				StreamWriter 
 					writer =new
 					StreamWriter( stream );
-				list.qh6Mkcjgum( writer );
+				list.Write( writer );
 				CryptoStore
 					store =	new 
 					CryptoStore();
@@ -195,7 +195,7 @@ namespace App.Security
 				StreamWriter 
 					writer =new
 					StreamWriter( stream );
-				list.qh6Mkcjgum( writer );
+				list.Write( writer );
 				CryptoStore
 					store =	new 
 					CryptoStore();
@@ -222,10 +222,10 @@ namespace App.Security
 				CryptoStore.HardwareEntryList list=new CryptoStore.HardwareEntryList();
 				CryptoStore.HardwareEntry entry = new
 						CryptoStore.HardwareEntry(StringTable.KX0HrYNeb(71906));
-                entry.qGoayFWnju(StringTable.KX0HrYNeb(71954), Convert.ToBase64String(data), "");
+                entry.AddValue(StringTable.KX0HrYNeb(71954), Convert.ToBase64String(data), "");
                 // Convert.ToBase64String throws ArgumentNullException if Salt is null.
-                entry.qGoayFWnju(StringTable.KX0HrYNeb(71984), Convert.ToBase64String(Salt), "");
-                list.r3mIoE6JKV().L7jaDyt8YL(entry);
+                entry.AddValue(StringTable.KX0HrYNeb(71984), Convert.ToBase64String(Salt), "");
+                list.GetEntries().AddEntry(entry);
 				MemoryStream
 					stream = new 
 					MemoryStream();
@@ -233,7 +233,7 @@ namespace App.Security
 					writer =new
 					StreamWriter( stream );
 
-				list.qh6Mkcjgum( writer );
+				list.Write( writer );
 				CryptoStore
 					store =	new 
 					CryptoStore();
@@ -329,7 +329,7 @@ namespace App.Security
 																			
 				// 序列化
 				if( compressed==false )
-					BuildReport(false,false).OaIMzfoCvo( fileName);
+					BuildReport(false,false).Save( fileName);
 				else
 				{
 					byte[] data = ToBytesCompressed();

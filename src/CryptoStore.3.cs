@@ -17,7 +17,7 @@ namespace App.Security
 			cachedFlagTheta, cachedFlagIota, cachedFlagKappa, cachedFlagLambda, cachedFlagMu, cachedFlagNu, cachedFlagXi;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private byte[] CollectHardwareInfo2()
+		private byte[] GetEncryptedHardwareIds()
 		{
 			// The fixed order of the parts is part of the fingerprint; DecodeDigitsToString of
 			// ToDigitString gives this joined text back.
@@ -48,7 +48,7 @@ namespace App.Security
 			return CryptoStore.Transform(stream, pass, innerLayer, true);
 		}
 
-		public byte[] DecryptStreamWithKeyAndMode(Stream stream, byte[] pass, bool innerLayer)
+		public byte[] DecryptStreamWithKey(Stream stream, byte[] pass, bool innerLayer)
 		{
 			return CryptoStore.Transform(stream, pass, innerLayer, false);
 		}
@@ -77,7 +77,7 @@ namespace App.Security
 		internal static class PrimaryIdProvider
 		{
 			// The operating system's own id of the machine; empty text where it has none.
-			internal static string jR6enumDI9()
+			internal static string GetPrimaryId()
 			{
 				return File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : "";
 			}
@@ -94,7 +94,7 @@ namespace App.Security
 				this.name = name;
 			}
 
-			public void qGoayFWnju(string key, string value, string third)
+			public void AddValue(string key, string value, string third)
 			{
 				this.items.Add(key + "=" + value + (string.IsNullOrEmpty(third) ? "" : "=" + third));
 			}
@@ -111,7 +111,7 @@ namespace App.Security
 
 		internal sealed class HardwareEntryCollection : ArrayList
 		{
-			public void L7jaDyt8YL(HardwareEntry entry)
+			public void AddEntry(HardwareEntry entry)
 			{
 				this.Add(entry);
 			}
@@ -121,13 +121,13 @@ namespace App.Security
 		{
 			private readonly HardwareEntryCollection entries = new HardwareEntryCollection();
 
-			public HardwareEntryCollection r3mIoE6JKV()
+			public HardwareEntryCollection GetEntries()
 			{
 				return this.entries;
 			}
 
 			// Writes the document as text and flushes, since callers read the underlying stream next.
-			public void qh6Mkcjgum(StreamWriter writer)
+			public void Write(StreamWriter writer)
 			{
 				foreach (HardwareEntry entry in this.entries)
 				{
@@ -136,11 +136,11 @@ namespace App.Security
 				writer.Flush();
 			}
 
-			public void OaIMzfoCvo(string fileName)
+			public void Save(string fileName)
 			{
 				using (StreamWriter writer = new StreamWriter(fileName))
 				{
-					this.qh6Mkcjgum(writer);
+					this.Write(writer);
 				}
 			}
 		}
@@ -149,7 +149,7 @@ namespace App.Security
 		{
 			private readonly byte[] key = RandomNumberGenerator.GetBytes(32);
 
-			public byte[] A7vMFnjwj1()
+			public byte[] GetKey()
 			{
 				return this.key;
 			}
@@ -181,24 +181,24 @@ namespace App.Security
 			{
 				CryptoStore.HardwareEntryList list = BuildDocument();
 				CryptoStore.HardwareEntry paths = new CryptoStore.HardwareEntry(nameof(RootPath));
-				paths.qGoayFWnju(nameof(ClientVersion), ClientVersion, "");
-				paths.qGoayFWnju(nameof(HostName), HostName, "");
-				paths.qGoayFWnju(nameof(OutputPath), OutputPath, "");
-				paths.qGoayFWnju(nameof(ConfigPath), ConfigPath, "");
-				paths.qGoayFWnju(nameof(DataPath), DataPath, "");
-				paths.qGoayFWnju(nameof(RootPath), RootPath, "");
-				list.r3mIoE6JKV().L7jaDyt8YL(paths);
+				paths.AddValue(nameof(ClientVersion), ClientVersion, "");
+				paths.AddValue(nameof(HostName), HostName, "");
+				paths.AddValue(nameof(OutputPath), OutputPath, "");
+				paths.AddValue(nameof(ConfigPath), ConfigPath, "");
+				paths.AddValue(nameof(DataPath), DataPath, "");
+				paths.AddValue(nameof(RootPath), RootPath, "");
+				list.GetEntries().AddEntry(paths);
 				if (signed)
 				{
 					CryptoStore.HardwareEntry signature = new CryptoStore.HardwareEntry(nameof(CryptoStore.ToDigitString));
-					signature.qGoayFWnju(nameof(CryptoStore.ToDigitString), new CryptoStore().ToDigitString(), "");
-					list.r3mIoE6JKV().L7jaDyt8YL(signature);
+					signature.AddValue(nameof(CryptoStore.ToDigitString), new CryptoStore().ToDigitString(), "");
+					list.GetEntries().AddEntry(signature);
 				}
 				if (full)
 				{
-					foreach (CryptoStore.HardwareEntry entry in CryptoStore.CollectHardwareInfo().r3mIoE6JKV())
+					foreach (CryptoStore.HardwareEntry entry in CryptoStore.CollectHardwareInfo().GetEntries())
 					{
-						list.r3mIoE6JKV().L7jaDyt8YL(entry);
+						list.GetEntries().AddEntry(entry);
 					}
 				}
 				return list;

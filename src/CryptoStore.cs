@@ -291,7 +291,7 @@ namespace App.Security
 					// The provider's value is used when it is non-empty; only a zero-length result
 					// falls back to the WMI scan. If the call throws, the outer catch leaves the
 					// cache at its previous value, and the flag is still set below.
-					string text = CryptoStore.PrimaryIdProvider.jR6enumDI9();
+					string text = CryptoStore.PrimaryIdProvider.GetPrimaryId();
 					bool flag2 = text.Length == 0;
 					if (flag2)
 					{
@@ -596,34 +596,34 @@ namespace App.Security
 					bool flag = managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
 					if (flag)
 					{
-						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60624), managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
+						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60624), managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
 					}
 					else
 					{
-						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60624), "", "");
+						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60624), "", "");
 					}
 					bool flag2 = managementObject.Properties[StringTable.KX0HrYNeb(60652)].Value != null;
 					if (flag2)
 					{
-						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60652), managementObject.Properties[StringTable.KX0HrYNeb(60652)].Value.ToString(), "");
+						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60652), managementObject.Properties[StringTable.KX0HrYNeb(60652)].Value.ToString(), "");
 					}
 					else
 					{
-						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60652), "", "");
+						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60652), "", "");
 					}
 					bool flag3 = managementObject.Properties[StringTable.KX0HrYNeb(60670)].Value != null;
 					if (flag3)
 					{
-						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60670), managementObject.Properties[StringTable.KX0HrYNeb(60670)].Value.ToString(), "");
+						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60670), managementObject.Properties[StringTable.KX0HrYNeb(60670)].Value.ToString(), "");
 					}
 					else
 					{
-						hardwareEntry.qGoayFWnju(StringTable.KX0HrYNeb(60670), "", "");
+						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60670), "", "");
 					}
 					// The entry is added only after all its property reads succeed; a read that
 					// throws, such as an unknown property name, is caught by the surrounding try
 					// and drops this class's entry, while the other two blocks still run.
-					hardwareEntryList.r3mIoE6JKV().L7jaDyt8YL(hardwareEntry);
+					hardwareEntryList.GetEntries().AddEntry(hardwareEntry);
 					// Only the first instance of each class is recorded.
 					break;
 				}
@@ -642,13 +642,13 @@ namespace App.Security
 					bool flag4 = managementObject2.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
 					if (flag4)
 					{
-						hardwareEntry2.qGoayFWnju(StringTable.KX0HrYNeb(60624), managementObject2.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
+						hardwareEntry2.AddValue(StringTable.KX0HrYNeb(60624), managementObject2.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
 					}
 					else
 					{
-						hardwareEntry2.qGoayFWnju(StringTable.KX0HrYNeb(60624), "", "");
+						hardwareEntry2.AddValue(StringTable.KX0HrYNeb(60624), "", "");
 					}
-					hardwareEntryList.r3mIoE6JKV().L7jaDyt8YL(hardwareEntry2);
+					hardwareEntryList.GetEntries().AddEntry(hardwareEntry2);
 					break;
 				}
 			}
@@ -666,31 +666,31 @@ namespace App.Security
 					bool flag5 = managementObject3.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
 					if (flag5)
 					{
-						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(60624), managementObject3.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
+						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(60624), managementObject3.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
 					}
 					else
 					{
-						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(60624), "", "");
+						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(60624), "", "");
 					}
 					bool flag6 = managementObject3.Properties[StringTable.KX0HrYNeb(39256)].Value != null;
 					if (flag6)
 					{
-						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(39256), managementObject3.Properties[StringTable.KX0HrYNeb(39256)].Value.ToString(), "");
+						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(39256), managementObject3.Properties[StringTable.KX0HrYNeb(39256)].Value.ToString(), "");
 					}
 					else
 					{
-						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(39256), "", "");
+						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(39256), "", "");
 					}
 					bool flag7 = managementObject3.Properties[StringTable.KX0HrYNeb(60812)].Value != null;
 					if (flag7)
 					{
-						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(60812), managementObject3.Properties[StringTable.KX0HrYNeb(60812)].Value.ToString(), "");
+						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(60812), managementObject3.Properties[StringTable.KX0HrYNeb(60812)].Value.ToString(), "");
 					}
 					else
 					{
-						hardwareEntry3.qGoayFWnju(StringTable.KX0HrYNeb(60812), "", "");
+						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(60812), "", "");
 					}
-					hardwareEntryList.r3mIoE6JKV().L7jaDyt8YL(hardwareEntry3);
+					hardwareEntryList.GetEntries().AddEntry(hardwareEntry3);
 					break;
 				}
 			}
@@ -703,7 +703,7 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string ToDigitString()
 		{
-			byte[] bytesFromEncrString = this.CollectHardwareInfo2();
+			byte[] bytesFromEncrString = this.GetEncryptedHardwareIds();
 			string text = "";
 			for (int i = 0; i < bytesFromEncrString.Length; i++)
 			{
@@ -777,14 +777,14 @@ namespace App.Security
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string EncryptString(string encyrptString, byte[] passBuff)
+		public static string EncryptString(string encryptString, byte[] passBuff)
 		{
-			byte[] array = new byte[encyrptString.Length];
-			for (int i = 0; i < encyrptString.Length; i++)
+			byte[] array = new byte[encryptString.Length];
+			for (int i = 0; i < encryptString.Length; i++)
 			{
 				// Convert.ToByte(char) throws OverflowException for characters above code 255, so
 				// input is limited to that range.
-				array[i] = Convert.ToByte(encyrptString[i]);
+				array[i] = Convert.ToByte(encryptString[i]);
 			}
 			MemoryStream memoryStream = new MemoryStream();
 			memoryStream.Write(array, 0, array.Length);
@@ -796,12 +796,12 @@ namespace App.Security
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string EncryptToBase64(string encyrptString, byte[] passBuff)
+		public static string EncryptToBase64(string encryptString, byte[] passBuff)
 		{
-			byte[] array = new byte[encyrptString.Length];
-			for (int i = 0; i < encyrptString.Length; i++)
+			byte[] array = new byte[encryptString.Length];
+			for (int i = 0; i < encryptString.Length; i++)
 			{
-				array[i] = Convert.ToByte(encyrptString[i]);
+				array[i] = Convert.ToByte(encryptString[i]);
 			}
 			MemoryStream memoryStream = new MemoryStream();
 			memoryStream.Write(array, 0, array.Length);
@@ -811,14 +811,14 @@ namespace App.Security
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string DecryptFromBase64(string encyrptString, byte[] passBuff)
+		public static string DecryptFromBase64(string encryptString, byte[] passBuff)
 		{
 			// Convert.FromBase64String throws FormatException on text that is not valid Base64.
-			byte[] array = Convert.FromBase64String(encyrptString);
+			byte[] array = Convert.FromBase64String(encryptString);
 			MemoryStream memoryStream = new MemoryStream();
 			memoryStream.Write(array, 0, array.Length);
 			memoryStream.Position = 0L;
-			byte[] array2 = new CryptoStore().DecryptStreamWithKeyAndMode(memoryStream, passBuff, true);
+			byte[] array2 = new CryptoStore().DecryptStreamWithKey(memoryStream, passBuff, true);
 			string text = "";
 			for (int i = 0; i < array2.Length; i++)
 			{

@@ -40,7 +40,7 @@ namespace App.Security.Tests
 		private static string Text(CryptoStore.HardwareEntryList list)
 		{
 			MemoryStream stream = new MemoryStream();
-			list.qh6Mkcjgum(new StreamWriter(stream));
+			list.Write(new StreamWriter(stream));
 			return Encoding.UTF8.GetString(stream.ToArray());
 		}
 
