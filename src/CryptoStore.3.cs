@@ -10,11 +10,11 @@ namespace App.Security
 {
 	internal sealed partial class CryptoStore
 	{
-		private static string wK7ogFTOWT, cachedTextBeta, cachedTextGamma, QJwonS9JRP, cachedTextEpsilon, boardSerialCache, biosSerialCache,
-			Parok6tNPH, cachedTextIota, u0YUolitRn, cachedTextLambda, cachedTextMu, cachedTextNu, cachedTextXi;
+		private static string cachedTextAlpha, cachedTextBeta, cachedTextGamma, cachedTextDelta, macAddressCache, boardSerialCache, biosSerialCache,
+			processorIdCache, systemUuidCache, combinedIdCache, fullCombinedIdCache, cpuIdCache, motherboardIdCache, diskIdCache;
 
-		private static bool cachedFlagAlpha, pEgod2xhCF, cachedFlagGamma, cachedFlagDelta, cachedFlagEpsilon, boardSerialLoaded, biosSerialLoaded,
-			cachedFlagTheta, cachedFlagIota, cachedFlagKappa, cachedFlagLambda, cachedFlagMu, cachedFlagNu, cachedFlagXi;
+		private static bool cachedFlagAlpha, cachedFlagBeta, cachedFlagGamma, cachedFlagDelta, macAddressLoaded, boardSerialLoaded, biosSerialLoaded,
+			processorIdLoaded, systemUuidLoaded, combinedIdLoaded, fullCombinedIdLoaded, cpuIdLoaded, motherboardIdLoaded, diskIdLoaded;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private byte[] GetEncryptedHardwareIds()

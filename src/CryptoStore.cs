@@ -13,51 +13,51 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static CryptoStore()
 		{
-			CryptoStore.wK7ogFTOWT = "";
+			CryptoStore.cachedTextAlpha = "";
 			CryptoStore.cachedFlagAlpha = false;
 			CryptoStore.cachedTextBeta = "";
-			CryptoStore.pEgod2xhCF = false;
+			CryptoStore.cachedFlagBeta = false;
 			CryptoStore.cachedTextGamma = "";
 			CryptoStore.cachedFlagGamma = false;
-			CryptoStore.QJwonS9JRP = "";
+			CryptoStore.cachedTextDelta = "";
 			CryptoStore.cachedFlagDelta = false;
-			CryptoStore.cachedTextEpsilon = "";
-			CryptoStore.cachedFlagEpsilon = false;
+			CryptoStore.macAddressCache = "";
+			CryptoStore.macAddressLoaded = false;
 			CryptoStore.boardSerialCache = "";
 			CryptoStore.boardSerialLoaded = false;
 			CryptoStore.biosSerialCache = "";
 			CryptoStore.biosSerialLoaded = false;
-			CryptoStore.Parok6tNPH = "";
-			CryptoStore.cachedFlagTheta = false;
-			CryptoStore.cachedTextIota = "";
-			CryptoStore.cachedFlagIota = false;
-			CryptoStore.u0YUolitRn = "";
-			CryptoStore.cachedFlagKappa = false;
-			CryptoStore.cachedTextLambda = "";
-			CryptoStore.cachedFlagLambda = false;
-			CryptoStore.cachedTextMu = "";
-			CryptoStore.cachedFlagMu = false;
-			CryptoStore.cachedTextNu = "";
-			CryptoStore.cachedFlagNu = false;
-			CryptoStore.cachedTextXi = "";
-			CryptoStore.cachedFlagXi = false;
+			CryptoStore.processorIdCache = "";
+			CryptoStore.processorIdLoaded = false;
+			CryptoStore.systemUuidCache = "";
+			CryptoStore.systemUuidLoaded = false;
+			CryptoStore.combinedIdCache = "";
+			CryptoStore.combinedIdLoaded = false;
+			CryptoStore.fullCombinedIdCache = "";
+			CryptoStore.fullCombinedIdLoaded = false;
+			CryptoStore.cpuIdCache = "";
+			CryptoStore.cpuIdLoaded = false;
+			CryptoStore.motherboardIdCache = "";
+			CryptoStore.motherboardIdLoaded = false;
+			CryptoStore.diskIdCache = "";
+			CryptoStore.diskIdLoaded = false;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetMacAddress()
 		{
-			bool flag = CryptoStore.cachedFlagEpsilon;
+			bool flag = CryptoStore.macAddressLoaded;
 			string result;
 			if (flag)
 			{
-				result = CryptoStore.cachedTextEpsilon;
+				result = CryptoStore.macAddressCache;
 			}
 			else
 			{
 				// The flag is set before the query, so the lookup runs at most once per process
 				// even if it throws; later calls return the cached text, which stays empty when
 				// nothing matched.
-				CryptoStore.cachedFlagEpsilon = true;
+				CryptoStore.macAddressLoaded = true;
 				try
 				{
 					ArrayList arrayList = new ArrayList();
@@ -90,8 +90,8 @@ namespace App.Security
 								bool flag4 = obj2 != null && !(obj2.ToString() == string.Empty) && obj2.ToString()[0] != Convert.ToChar(31);
 								if (flag4)
 								{
-									CryptoStore.cachedTextEpsilon = obj2.ToString().Trim();
-									return CryptoStore.cachedTextEpsilon;
+									CryptoStore.macAddressCache = obj2.ToString().Trim();
+									return CryptoStore.macAddressCache;
 								}
 								break;
 							}
@@ -100,7 +100,7 @@ namespace App.Security
 				}
 				catch
 				{
-					CryptoStore.cachedTextEpsilon = "";
+					CryptoStore.macAddressCache = "";
 				}
 				result = "";
 			}
@@ -234,7 +234,7 @@ namespace App.Security
 			// the value property is non-null. A non-boolean flag throws InvalidCastException and
 			// that instance is skipped. Once text is set, the loop breaks at the top of the next
 			// iteration, so the first qualifying instance wins.
-			bool flag = !CryptoStore.cachedFlagTheta;
+			bool flag = !CryptoStore.processorIdLoaded;
 			if (flag)
 			{
 				try
@@ -265,25 +265,25 @@ namespace App.Security
 						{
 						}
 					}
-					CryptoStore.Parok6tNPH = text;
+					CryptoStore.processorIdCache = text;
 				}
 				catch
 				{
 				}
-				CryptoStore.cachedFlagTheta = true;
+				CryptoStore.processorIdLoaded = true;
 			}
-			bool flag4 = CryptoStore.Parok6tNPH == string.Empty;
+			bool flag4 = CryptoStore.processorIdCache == string.Empty;
 			if (flag4)
 			{
-				CryptoStore.Parok6tNPH = "";
+				CryptoStore.processorIdCache = "";
 			}
-			return CryptoStore.Parok6tNPH;
+			return CryptoStore.processorIdCache;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetSystemUuid()
 		{
-			bool flag = !CryptoStore.cachedFlagIota;
+			bool flag = !CryptoStore.systemUuidLoaded;
 			if (flag)
 			{
 				try
@@ -323,25 +323,25 @@ namespace App.Security
 							}
 						}
 					}
-					CryptoStore.cachedTextIota = text;
+					CryptoStore.systemUuidCache = text;
 				}
 				catch
 				{
 				}
-				CryptoStore.cachedFlagIota = true;
+				CryptoStore.systemUuidLoaded = true;
 			}
-			bool flag5 = CryptoStore.cachedTextIota == string.Empty;
+			bool flag5 = CryptoStore.systemUuidCache == string.Empty;
 			if (flag5)
 			{
-				CryptoStore.cachedTextIota = "";
+				CryptoStore.systemUuidCache = "";
 			}
-			return CryptoStore.cachedTextIota;
+			return CryptoStore.systemUuidCache;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetCombinedId()
 		{
-			bool flag = !CryptoStore.cachedFlagKappa;
+			bool flag = !CryptoStore.combinedIdLoaded;
 			if (flag)
 			{
 				try
@@ -349,32 +349,32 @@ namespace App.Security
 					// The parts are joined even when empty, so a missing CPU value yields the
 					// separator followed by the board value. Each part is cached by its own
 					// getter, so this reuses earlier queries.
-					CryptoStore.u0YUolitRn = CryptoStore.GetCpuId() + StringTable.KX0HrYNeb(94) + CryptoStore.GetMotherboardId();
+					CryptoStore.combinedIdCache = CryptoStore.GetCpuId() + StringTable.KX0HrYNeb(94) + CryptoStore.GetMotherboardId();
 				}
 				catch
 				{
 				}
-				CryptoStore.cachedFlagKappa = true;
+				CryptoStore.combinedIdLoaded = true;
 			}
-			bool flag2 = CryptoStore.u0YUolitRn == string.Empty;
+			bool flag2 = CryptoStore.combinedIdCache == string.Empty;
 			if (flag2)
 			{
-				CryptoStore.u0YUolitRn = "";
+				CryptoStore.combinedIdCache = "";
 			}
-			return CryptoStore.u0YUolitRn;
+			return CryptoStore.combinedIdCache;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetFullCombinedId()
 		{
-			bool flag = !CryptoStore.cachedFlagLambda;
+			bool flag = !CryptoStore.fullCombinedIdLoaded;
 			if (flag)
 			{
 				try
 				{
 					// The three parts come in fixed order (CPU, board, disk) with the same
 					// separator between them; changing the order changes the resulting text.
-					CryptoStore.cachedTextLambda = string.Concat(new string[]
+					CryptoStore.fullCombinedIdCache = string.Concat(new string[]
 					{
 						CryptoStore.GetCpuId(), StringTable.KX0HrYNeb(94), CryptoStore.GetMotherboardId(), StringTable.KX0HrYNeb(94), CryptoStore.GetDiskId()
 					});
@@ -382,28 +382,28 @@ namespace App.Security
 				catch
 				{
 				}
-				CryptoStore.cachedFlagLambda = true;
+				CryptoStore.fullCombinedIdLoaded = true;
 			}
-			bool flag2 = CryptoStore.cachedTextLambda == string.Empty;
+			bool flag2 = CryptoStore.fullCombinedIdCache == string.Empty;
 			if (flag2)
 			{
-				CryptoStore.cachedTextLambda = "";
+				CryptoStore.fullCombinedIdCache = "";
 			}
-			return CryptoStore.cachedTextLambda;
+			return CryptoStore.fullCombinedIdCache;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetCpuId()
 		{
-			bool flag = !CryptoStore.cachedFlagMu;
+			bool flag = !CryptoStore.cpuIdLoaded;
 			if (flag)
 			{
 				// QueryCpuId never throws and returns empty text on failure, so an empty result is
 				// cached too and the query is not repeated.
-				CryptoStore.cachedTextMu = CryptoStore.QueryCpuId();
-				CryptoStore.cachedFlagMu = true;
+				CryptoStore.cpuIdCache = CryptoStore.QueryCpuId();
+				CryptoStore.cpuIdLoaded = true;
 			}
-			return CryptoStore.cachedTextMu;
+			return CryptoStore.cpuIdCache;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -461,13 +461,13 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetMotherboardId()
 		{
-			bool flag = !CryptoStore.cachedFlagNu;
+			bool flag = !CryptoStore.motherboardIdLoaded;
 			if (flag)
 			{
-				CryptoStore.cachedTextNu = CryptoStore.QueryMotherboardId();
-				CryptoStore.cachedFlagNu = true;
+				CryptoStore.motherboardIdCache = CryptoStore.QueryMotherboardId();
+				CryptoStore.motherboardIdLoaded = true;
 			}
-			return CryptoStore.cachedTextNu;
+			return CryptoStore.motherboardIdCache;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -520,13 +520,13 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetDiskId()
 		{
-			bool flag = !CryptoStore.cachedFlagXi;
+			bool flag = !CryptoStore.diskIdLoaded;
 			if (flag)
 			{
-				CryptoStore.cachedTextXi = CryptoStore.QueryDiskId();
-				CryptoStore.cachedFlagXi = true;
+				CryptoStore.diskIdCache = CryptoStore.QueryDiskId();
+				CryptoStore.diskIdLoaded = true;
 			}
-			return CryptoStore.cachedTextXi;
+			return CryptoStore.diskIdCache;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
