@@ -46,9 +46,8 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetMacAddress()
 		{
-			bool flag = CryptoStore.macAddressLoaded;
 			string result;
-			if (flag)
+			if (CryptoStore.macAddressLoaded)
 			{
 				result = CryptoStore.macAddressCache;
 			}
@@ -65,30 +64,26 @@ namespace App.Security
 					{
 						// Collects candidate key values from the first query, skipping instances
 						// whose second property is null or equals either of two excluded values.
-						bool flag2 = managementObject[StringTable.KX0HrYNeb(61096)] != null && managementObject[StringTable.KX0HrYNeb(60982)] != null && managementObject[StringTable.KX0HrYNeb(60982)].ToString() != StringTable.KX0HrYNeb(61012) && managementObject[StringTable.KX0HrYNeb(60982)].ToString() != StringTable.KX0HrYNeb(61022);
-						if (flag2)
+						if (managementObject[StringTable.KX0HrYNeb(61096)] != null && managementObject[StringTable.KX0HrYNeb(60982)] != null && managementObject[StringTable.KX0HrYNeb(60982)].ToString() != StringTable.KX0HrYNeb(61012) && managementObject[StringTable.KX0HrYNeb(60982)].ToString() != StringTable.KX0HrYNeb(61022))
 						{
 							arrayList.Add(managementObject[StringTable.KX0HrYNeb(61096)].ToString());
 						}
 					}
 					// This result set is fetched once and enumerated again for every candidate.
 					ManagementObjectCollection instances = new ManagementObjectSearcher(StringTable.KX0HrYNeb(61178)).Get();
-					foreach (object obj in arrayList)
+					foreach (string text in arrayList)
 					{
-						string text = (string)obj;
 						foreach (ManagementObject managementObject2 in instances)
 						{
 							// The first instance whose key matches the candidate ends the inner
 							// loop, whether or not its value turns out to be usable.
-							bool flag3 = managementObject2[StringTable.KX0HrYNeb(61248)] != null && managementObject2[StringTable.KX0HrYNeb(61248)].ToString() == text && managementObject2[StringTable.KX0HrYNeb(61150)] != null;
-							if (flag3)
+							if (managementObject2[StringTable.KX0HrYNeb(61248)] != null && managementObject2[StringTable.KX0HrYNeb(61248)].ToString() == text && managementObject2[StringTable.KX0HrYNeb(61150)] != null)
 							{
 								object obj2 = managementObject2[StringTable.KX0HrYNeb(61150)];
 								// A value that is empty or starts with the control character of
 								// code 31 is rejected, and the search moves on to the next
 								// candidate.
-								bool flag4 = obj2 != null && !(obj2.ToString() == string.Empty) && obj2.ToString()[0] != Convert.ToChar(31);
-								if (flag4)
+								if (obj2 != null && !(obj2.ToString() == string.Empty) && obj2.ToString()[0] != Convert.ToChar(31))
 								{
 									CryptoStore.macAddressCache = obj2.ToString().Trim();
 									return CryptoStore.macAddressCache;
@@ -113,27 +108,23 @@ namespace App.Security
 			// Returns the first non-empty value of one property across all instances. The loaded
 			// flag is set after the try, so a failed query is not retried and the cache keeps its
 			// empty initial value.
-			bool flag = !CryptoStore.boardSerialLoaded;
-			if (flag)
+			if (!CryptoStore.boardSerialLoaded)
 			{
 				try
 				{
 					string text = string.Empty;
 					ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(60756));
 					ManagementObjectCollection instances = managementClass.GetInstances();
-					foreach (object obj in instances)
+					foreach (ManagementObject managementObject in instances)
 					{
-						bool flag2 = text == string.Empty;
-						if (flag2)
+						if (text == string.Empty)
 						{
 							// A per-instance try: a null property value throws on ToString, and
 							// that instance is skipped so the next one is tried.
 							try
 							{
-								ManagementObject managementObject = (ManagementObject)obj;
 								text = managementObject.Properties[StringTable.KX0HrYNeb(60812)].Value.ToString();
-								bool flag3 = text.Length == 0;
-								if (flag3)
+								if (text.Length == 0)
 								{
 									text = string.Empty;
 								}
@@ -158,8 +149,7 @@ namespace App.Security
 				}
 				CryptoStore.boardSerialLoaded = true;
 			}
-			bool flag4 = CryptoStore.boardSerialCache == string.Empty;
-			if (flag4)
+			if (CryptoStore.boardSerialCache == string.Empty)
 			{
 				CryptoStore.boardSerialCache = "";
 			}
@@ -171,29 +161,23 @@ namespace App.Security
 		{
 			// Uses the same first-non-empty scan as GetBoardSerial; the result is cached once, and
 			// it is empty when the query fails.
-			bool flag = !CryptoStore.biosSerialLoaded;
-			if (flag)
+			if (!CryptoStore.biosSerialLoaded)
 			{
 				string text = string.Empty;
 				try
 				{
-					bool flag2 = text == string.Empty;
-					if (flag2)
+					if (text == string.Empty)
 					{
 						ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(61292));
 						ManagementObjectCollection instances = managementClass.GetInstances();
-						foreach (object obj in instances)
+						foreach (ManagementObject managementObject in instances)
 						{
-							bool flag3 = text == string.Empty;
-							if (flag3)
+							if (text == string.Empty)
 							{
 								try
 								{
-									ManagementObject managementObject = (ManagementObject)obj;
-									string text2 = managementObject.Properties[StringTable.KX0HrYNeb(61150)].Value.ToString();
-									text = text2;
-									bool flag4 = text.Length == 0;
-									if (flag4)
+									text = managementObject.Properties[StringTable.KX0HrYNeb(61150)].Value.ToString();
+									if (text.Length == 0)
 									{
 										text = string.Empty;
 									}
@@ -219,8 +203,7 @@ namespace App.Security
 				CryptoStore.biosSerialCache = text;
 				CryptoStore.biosSerialLoaded = true;
 			}
-			bool flag5 = CryptoStore.biosSerialCache == string.Empty;
-			if (flag5)
+			if (CryptoStore.biosSerialCache == string.Empty)
 			{
 				CryptoStore.biosSerialCache = "";
 			}
@@ -234,26 +217,22 @@ namespace App.Security
 			// the value property is non-null. A non-boolean flag throws InvalidCastException and
 			// that instance is skipped. Once text is set, the loop breaks at the top of the next
 			// iteration, so the first qualifying instance wins.
-			bool flag = !CryptoStore.processorIdLoaded;
-			if (flag)
+			if (!CryptoStore.processorIdLoaded)
 			{
 				try
 				{
 					string text = string.Empty;
 					ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(61334));
 					ManagementObjectCollection instances = managementClass.GetInstances();
-					foreach (object obj in instances)
+					foreach (ManagementObject managementObject in instances)
 					{
-						bool flag2 = !(text == string.Empty);
-						if (flag2)
+						if (!(text == string.Empty))
 						{
 							break;
 						}
 						try
 						{
-							ManagementObject managementObject = (ManagementObject)obj;
-							bool flag3 = managementObject[StringTable.KX0HrYNeb(61404)] != null && (bool)managementObject[StringTable.KX0HrYNeb(61404)] && managementObject[StringTable.KX0HrYNeb(61426)] != null;
-							if (flag3)
+							if (managementObject[StringTable.KX0HrYNeb(61404)] != null && (bool)managementObject[StringTable.KX0HrYNeb(61404)] && managementObject[StringTable.KX0HrYNeb(61426)] != null)
 							{
 								text = managementObject[StringTable.KX0HrYNeb(61426)].ToString();
 								// Removes every occurrence of one substring before the value is
@@ -272,8 +251,7 @@ namespace App.Security
 				}
 				CryptoStore.processorIdLoaded = true;
 			}
-			bool flag4 = CryptoStore.processorIdCache == string.Empty;
-			if (flag4)
+			if (CryptoStore.processorIdCache == string.Empty)
 			{
 				CryptoStore.processorIdCache = "";
 			}
@@ -283,8 +261,7 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetSystemUuid()
 		{
-			bool flag = !CryptoStore.systemUuidLoaded;
-			if (flag)
+			if (!CryptoStore.systemUuidLoaded)
 			{
 				try
 				{
@@ -292,27 +269,23 @@ namespace App.Security
 					// falls back to the WMI scan. If the call throws, the outer catch leaves the
 					// cache at its previous value, and the flag is still set below.
 					string text = CryptoStore.PrimaryIdProvider.GetPrimaryId();
-					bool flag2 = text.Length == 0;
-					if (flag2)
+					if (text.Length == 0)
 					{
 						text = string.Empty;
 						ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(61334));
 						ManagementObjectCollection instances = managementClass.GetInstances();
-						foreach (object obj in instances)
+						foreach (ManagementObject managementObject in instances)
 						{
-							bool flag3 = !(text == string.Empty);
-							if (flag3)
+							if (!(text == string.Empty))
 							{
 								break;
 							}
 							try
 							{
-								ManagementObject managementObject = (ManagementObject)obj;
 								// Unlike GetProcessorId, this fallback also requires a non-empty
 								// value and upper-cases it before the substring is removed, so the
 								// two methods can return different text for the same instance.
-								bool flag4 = managementObject[StringTable.KX0HrYNeb(61404)] != null && (bool)managementObject[StringTable.KX0HrYNeb(61404)] && managementObject[StringTable.KX0HrYNeb(61426)] != null && managementObject[StringTable.KX0HrYNeb(61426)].ToString().Length > 0;
-								if (flag4)
+								if (managementObject[StringTable.KX0HrYNeb(61404)] != null && (bool)managementObject[StringTable.KX0HrYNeb(61404)] && managementObject[StringTable.KX0HrYNeb(61426)] != null && managementObject[StringTable.KX0HrYNeb(61426)].ToString().Length > 0)
 								{
 									text = managementObject[StringTable.KX0HrYNeb(61426)].ToString().ToUpper();
 									text = text.Replace(StringTable.KX0HrYNeb(10682), "");
@@ -330,8 +303,7 @@ namespace App.Security
 				}
 				CryptoStore.systemUuidLoaded = true;
 			}
-			bool flag5 = CryptoStore.systemUuidCache == string.Empty;
-			if (flag5)
+			if (CryptoStore.systemUuidCache == string.Empty)
 			{
 				CryptoStore.systemUuidCache = "";
 			}
@@ -341,8 +313,7 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetCombinedId()
 		{
-			bool flag = !CryptoStore.combinedIdLoaded;
-			if (flag)
+			if (!CryptoStore.combinedIdLoaded)
 			{
 				try
 				{
@@ -356,8 +327,7 @@ namespace App.Security
 				}
 				CryptoStore.combinedIdLoaded = true;
 			}
-			bool flag2 = CryptoStore.combinedIdCache == string.Empty;
-			if (flag2)
+			if (CryptoStore.combinedIdCache == string.Empty)
 			{
 				CryptoStore.combinedIdCache = "";
 			}
@@ -367,8 +337,7 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetFullCombinedId()
 		{
-			bool flag = !CryptoStore.fullCombinedIdLoaded;
-			if (flag)
+			if (!CryptoStore.fullCombinedIdLoaded)
 			{
 				try
 				{
@@ -384,8 +353,7 @@ namespace App.Security
 				}
 				CryptoStore.fullCombinedIdLoaded = true;
 			}
-			bool flag2 = CryptoStore.fullCombinedIdCache == string.Empty;
-			if (flag2)
+			if (CryptoStore.fullCombinedIdCache == string.Empty)
 			{
 				CryptoStore.fullCombinedIdCache = "";
 			}
@@ -395,8 +363,7 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetCpuId()
 		{
-			bool flag = !CryptoStore.cpuIdLoaded;
-			if (flag)
+			if (!CryptoStore.cpuIdLoaded)
 			{
 				// QueryCpuId never throws and returns empty text on failure, so an empty result is
 				// cached too and the query is not repeated.
@@ -418,19 +385,16 @@ namespace App.Security
 				// instances.
 				ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(60708));
 				ManagementObjectCollection instances = managementClass.GetInstances();
-				foreach (object obj in instances)
+				foreach (ManagementObject managementObject in instances)
 				{
 					try
 					{
-						ManagementObject managementObject = (ManagementObject)obj;
 						// Properties[name] throws for an unknown property name; the per-instance
 						// catch turns that into a skip.
-						bool flag = managementObject.Properties[StringTable.KX0HrYNeb(61450)] != null && managementObject.Properties[StringTable.KX0HrYNeb(61450)].Value != null && text == string.Empty;
-						if (flag)
+						if (managementObject.Properties[StringTable.KX0HrYNeb(61450)] != null && managementObject.Properties[StringTable.KX0HrYNeb(61450)].Value != null && text == string.Empty)
 						{
 							text = managementObject.Properties[StringTable.KX0HrYNeb(61450)].Value.ToString();
-							bool flag2 = text.Length == 0;
-							if (flag2)
+							if (text.Length == 0)
 							{
 								text = string.Empty;
 							}
@@ -444,8 +408,7 @@ namespace App.Security
 					{
 					}
 				}
-				bool flag3 = text == string.Empty;
-				if (flag3)
+				if (text == string.Empty)
 				{
 					text = "";
 				}
@@ -461,8 +424,7 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetMotherboardId()
 		{
-			bool flag = !CryptoStore.motherboardIdLoaded;
-			if (flag)
+			if (!CryptoStore.motherboardIdLoaded)
 			{
 				CryptoStore.motherboardIdCache = CryptoStore.QueryMotherboardId();
 				CryptoStore.motherboardIdLoaded = true;
@@ -479,17 +441,14 @@ namespace App.Security
 				string text = string.Empty;
 				ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(60708));
 				ManagementObjectCollection instances = managementClass.GetInstances();
-				foreach (object obj in instances)
+				foreach (ManagementObject managementObject in instances)
 				{
 					try
 					{
-						ManagementObject managementObject = (ManagementObject)obj;
-						bool flag = text == string.Empty && managementObject.Properties[StringTable.KX0HrYNeb(60624)] != null && managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
-						if (flag)
+						if (text == string.Empty && managementObject.Properties[StringTable.KX0HrYNeb(60624)] != null && managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value != null)
 						{
 							text = managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString();
-							bool flag2 = text.Length == 0;
-							if (flag2)
+							if (text.Length == 0)
 							{
 								text = string.Empty;
 							}
@@ -503,8 +462,7 @@ namespace App.Security
 					{
 					}
 				}
-				bool flag3 = text == string.Empty;
-				if (flag3)
+				if (text == string.Empty)
 				{
 					text = "";
 				}
@@ -520,8 +478,7 @@ namespace App.Security
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetDiskId()
 		{
-			bool flag = !CryptoStore.diskIdLoaded;
-			if (flag)
+			if (!CryptoStore.diskIdLoaded)
 			{
 				CryptoStore.diskIdCache = CryptoStore.QueryDiskId();
 				CryptoStore.diskIdLoaded = true;
@@ -538,17 +495,14 @@ namespace App.Security
 				string text = string.Empty;
 				ManagementClass managementClass = new ManagementClass(StringTable.KX0HrYNeb(60708));
 				ManagementObjectCollection instances = managementClass.GetInstances();
-				foreach (object obj in instances)
+				foreach (ManagementObject managementObject in instances)
 				{
 					try
 					{
-						ManagementObject managementObject = (ManagementObject)obj;
-						bool flag = text == string.Empty && managementObject.Properties[StringTable.KX0HrYNeb(61150)] != null && managementObject.Properties[StringTable.KX0HrYNeb(61150)].Value != null;
-						if (flag)
+						if (text == string.Empty && managementObject.Properties[StringTable.KX0HrYNeb(61150)] != null && managementObject.Properties[StringTable.KX0HrYNeb(61150)].Value != null)
 						{
 							text = managementObject.Properties[StringTable.KX0HrYNeb(61150)].Value.ToString();
-							bool flag2 = text.Length == 0;
-							if (flag2)
+							if (text.Length == 0)
 							{
 								text = string.Empty;
 							}
@@ -562,8 +516,7 @@ namespace App.Security
 					{
 					}
 				}
-				bool flag3 = text == string.Empty;
-				if (flag3)
+				if (text == string.Empty)
 				{
 					text = "";
 				}
@@ -589,12 +542,10 @@ namespace App.Security
 			{
 				managementClass = new ManagementClass(StringTable.KX0HrYNeb(60588));
 				managementObjectCollection = managementClass.GetInstances();
-				foreach (object obj in managementObjectCollection)
+				foreach (ManagementObject managementObject in managementObjectCollection)
 				{
-					ManagementObject managementObject = (ManagementObject)obj;
 					HardwareEntry hardwareEntry = new HardwareEntry(StringTable.KX0HrYNeb(60612));
-					bool flag = managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
-					if (flag)
+					if (managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value != null)
 					{
 						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60624), managementObject.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
 					}
@@ -602,8 +553,7 @@ namespace App.Security
 					{
 						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60624), "", "");
 					}
-					bool flag2 = managementObject.Properties[StringTable.KX0HrYNeb(60652)].Value != null;
-					if (flag2)
+					if (managementObject.Properties[StringTable.KX0HrYNeb(60652)].Value != null)
 					{
 						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60652), managementObject.Properties[StringTable.KX0HrYNeb(60652)].Value.ToString(), "");
 					}
@@ -611,8 +561,7 @@ namespace App.Security
 					{
 						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60652), "", "");
 					}
-					bool flag3 = managementObject.Properties[StringTable.KX0HrYNeb(60670)].Value != null;
-					if (flag3)
+					if (managementObject.Properties[StringTable.KX0HrYNeb(60670)].Value != null)
 					{
 						hardwareEntry.AddValue(StringTable.KX0HrYNeb(60670), managementObject.Properties[StringTable.KX0HrYNeb(60670)].Value.ToString(), "");
 					}
@@ -635,12 +584,10 @@ namespace App.Security
 			{
 				managementClass = new ManagementClass(StringTable.KX0HrYNeb(60708));
 				managementObjectCollection = managementClass.GetInstances();
-				foreach (object obj2 in managementObjectCollection)
+				foreach (ManagementObject managementObject2 in managementObjectCollection)
 				{
-					ManagementObject managementObject2 = (ManagementObject)obj2;
 					HardwareEntry hardwareEntry2 = new HardwareEntry(StringTable.KX0HrYNeb(60742));
-					bool flag4 = managementObject2.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
-					if (flag4)
+					if (managementObject2.Properties[StringTable.KX0HrYNeb(60624)].Value != null)
 					{
 						hardwareEntry2.AddValue(StringTable.KX0HrYNeb(60624), managementObject2.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
 					}
@@ -659,12 +606,10 @@ namespace App.Security
 			{
 				managementClass = new ManagementClass(StringTable.KX0HrYNeb(60756));
 				managementObjectCollection = managementClass.GetInstances();
-				foreach (object obj3 in managementObjectCollection)
+				foreach (ManagementObject managementObject3 in managementObjectCollection)
 				{
-					ManagementObject managementObject3 = (ManagementObject)obj3;
 					HardwareEntry hardwareEntry3 = new HardwareEntry(StringTable.KX0HrYNeb(60790));
-					bool flag5 = managementObject3.Properties[StringTable.KX0HrYNeb(60624)].Value != null;
-					if (flag5)
+					if (managementObject3.Properties[StringTable.KX0HrYNeb(60624)].Value != null)
 					{
 						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(60624), managementObject3.Properties[StringTable.KX0HrYNeb(60624)].Value.ToString(), "");
 					}
@@ -672,8 +617,7 @@ namespace App.Security
 					{
 						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(60624), "", "");
 					}
-					bool flag6 = managementObject3.Properties[StringTable.KX0HrYNeb(39256)].Value != null;
-					if (flag6)
+					if (managementObject3.Properties[StringTable.KX0HrYNeb(39256)].Value != null)
 					{
 						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(39256), managementObject3.Properties[StringTable.KX0HrYNeb(39256)].Value.ToString(), "");
 					}
@@ -681,8 +625,7 @@ namespace App.Security
 					{
 						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(39256), "", "");
 					}
-					bool flag7 = managementObject3.Properties[StringTable.KX0HrYNeb(60812)].Value != null;
-					if (flag7)
+					if (managementObject3.Properties[StringTable.KX0HrYNeb(60812)].Value != null)
 					{
 						hardwareEntry3.AddValue(StringTable.KX0HrYNeb(60812), managementObject3.Properties[StringTable.KX0HrYNeb(60812)].Value.ToString(), "");
 					}
@@ -750,7 +693,7 @@ namespace App.Security
 			// The year is rebuilt by concatenating the formatted text of the first two bytes,
 			// mirroring the split in EncodeDate. An out-of-range month or day makes the DateTime
 			// constructor throw ArgumentOutOfRangeException.
-			return new DateTime(Convert.ToInt32(array2[0].ToString(StringTable.KX0HrYNeb(61484)) + array2[1].ToString(StringTable.KX0HrYNeb(61484))), (int)array2[2], (int)array2[3]);
+			return new DateTime(Convert.ToInt32(array2[0].ToString(StringTable.KX0HrYNeb(61484)) + array2[1].ToString(StringTable.KX0HrYNeb(61484))), array2[2], array2[3]);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
