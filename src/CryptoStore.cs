@@ -43,6 +43,12 @@ namespace App.Security
 			CryptoStore.diskIdLoaded = false;
 		}
 
+		private static string cachedTextAlpha, cachedTextBeta, cachedTextGamma, cachedTextDelta, macAddressCache, boardSerialCache, biosSerialCache,
+			processorIdCache, systemUuidCache, combinedIdCache, fullCombinedIdCache, cpuIdCache, motherboardIdCache, diskIdCache;
+
+		private static bool cachedFlagAlpha, cachedFlagBeta, cachedFlagGamma, cachedFlagDelta, macAddressLoaded, boardSerialLoaded, biosSerialLoaded,
+			processorIdLoaded, systemUuidLoaded, combinedIdLoaded, fullCombinedIdLoaded, cpuIdLoaded, motherboardIdLoaded, diskIdLoaded;
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetMacAddress()
 		{
@@ -644,6 +650,23 @@ namespace App.Security
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
+		private byte[] GetEncryptedHardwareIds()
+		{
+			// The fixed order of the parts is part of the fingerprint; DecodeDigitsToString of
+			// ToDigitString gives this joined text back.
+			string text = string.Join(StringTable.KX0HrYNeb(94), new string[]
+			{
+				CryptoStore.GetFullCombinedId(), CryptoStore.GetMacAddress(), CryptoStore.GetBoardSerial(), CryptoStore.GetBiosSerial(), CryptoStore.GetProcessorId(), CryptoStore.GetSystemUuid()
+			});
+			byte[] array = new byte[text.Length];
+			for (int i = 0; i < text.Length; i++)
+			{
+				array[i] = Convert.ToByte(text[i]);
+			}
+			return this.EncryptStream(new MemoryStream(array), true);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string ToDigitString()
 		{
 			byte[] bytesFromEncrString = this.GetEncryptedHardwareIds();
@@ -804,6 +827,15 @@ namespace App.Security
 				text += Convert.ToChar(array[j]);
 			}
 			return text;
+		}
+
+		internal static class PrimaryIdProvider
+		{
+			// The operating system's own id of the machine; empty text where it has none.
+			internal static string GetPrimaryId()
+			{
+				return File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : "";
+			}
 		}
 
 		internal partial class ColorFormatter

@@ -352,6 +352,53 @@ namespace App.Security
 				this.ConfigPath=savedConfigPath;
 				}
             }
+
+			public bool IsCompact, IsDirty, IsEnabled, IsLocked2, IsHidden, IsReadOnly2, fAPOxWwhod, HasChecksum, IsCompressed, IsEncrypted;
+
+			public int LogLevel, Priority, MajorVersion, MinorVersion;
+
+			public DateTime CreatedDate;
+
+			public string Comment = "";
+
+			public byte[] Payload, Salt;
+
+			public CryptoStore.HardwareEntryList Document = new CryptoStore.HardwareEntryList();
+
+			public IDictionary ExtraValues = new Hashtable();
+
+			public string ClientVersion = "", HostName = "", OutputPath = "", ConfigPath = "", DataPath = "", RootPath = "";
+
+			public Encryptor EncodedKey = new Encryptor();
+
+			// The settings document, with the paths that SaveWithRelativePaths makes relative, this
+			// machine's fingerprint when signed, and its hardware entries when full.
+			public CryptoStore.HardwareEntryList BuildReport(bool signed, bool full)
+			{
+				CryptoStore.HardwareEntryList list = BuildDocument();
+				CryptoStore.HardwareEntry paths = new CryptoStore.HardwareEntry(nameof(RootPath));
+				paths.AddValue(nameof(ClientVersion), ClientVersion, "");
+				paths.AddValue(nameof(HostName), HostName, "");
+				paths.AddValue(nameof(OutputPath), OutputPath, "");
+				paths.AddValue(nameof(ConfigPath), ConfigPath, "");
+				paths.AddValue(nameof(DataPath), DataPath, "");
+				paths.AddValue(nameof(RootPath), RootPath, "");
+				list.GetEntries().AddEntry(paths);
+				if (signed)
+				{
+					CryptoStore.HardwareEntry signature = new CryptoStore.HardwareEntry(nameof(CryptoStore.ToDigitString));
+					signature.AddValue(nameof(CryptoStore.ToDigitString), new CryptoStore().ToDigitString(), "");
+					list.GetEntries().AddEntry(signature);
+				}
+				if (full)
+				{
+					foreach (CryptoStore.HardwareEntry entry in CryptoStore.CollectHardwareInfo().GetEntries())
+					{
+						list.GetEntries().AddEntry(entry);
+					}
+				}
+				return list;
+			}
 		}
 
 	}
